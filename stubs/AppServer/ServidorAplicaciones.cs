@@ -39,7 +39,7 @@ namespace AppServer
 
         static string Unir(object[] datos)
         {
-            return datos == null ? "" : string.Join(",", datos);
+            return datos == null ? "" : string.Join(",", datos.Select(dato => dato ?? "(null)"));
         }
 
         static object Paquete(string ProviderName)
