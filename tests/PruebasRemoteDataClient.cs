@@ -45,10 +45,16 @@ namespace Tests
             this.servidor = servidor;
         }
 
-        RemoteDataClient Conectar(string usuario)
+        RemoteDataClient Cliente()
         {
             var cliente = new RemoteDataClient();
             cliente.Set_Appserver("127.0.0.1", servidor.Puerto.ToString());
+            return cliente;
+        }
+
+        RemoteDataClient Conectar(string usuario)
+        {
+            var cliente = Cliente();
             object datos;
             string error;
             cliente.ProgramLogin(new object[] { usuario }, out datos, out error);
@@ -58,8 +64,7 @@ namespace Tests
         [Fact]
         public void ProgramLogin_AceptaUsuarioYRechazaVacio()
         {
-            var cliente = new RemoteDataClient();
-            cliente.Set_Appserver("127.0.0.1", servidor.Puerto.ToString());
+            var cliente = Cliente();
             object datos;
             string error;
 
