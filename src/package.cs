@@ -387,13 +387,13 @@ namespace RemoteDataGateway
             {
                 p_data_out = 0;
                 p_txtError = ce.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException te)
             {
                 p_data_out = 0;
                 p_txtError = te.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {
@@ -625,6 +625,8 @@ namespace RemoteDataGateway
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+                ((IClientChannel)com).Abort();
 
             ServiceWrapper<IKNmRaumcWCF> wcfwithDiscovery = new ServiceWrapper<IKNmRaumcWCF>(valueA, valueB);
 
