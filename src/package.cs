@@ -1,10 +1,6 @@
 using System;
-using System.Runtime;
 using System.Runtime.InteropServices;
-using System.Xml.Serialization;
 using System.ServiceModel;
-using System.ServiceModel.Description;
-using System.ServiceModel.Channels; 
 using RemoteDataGateway.ServiceReference;
 using KactusDiscovery;
 
