@@ -86,7 +86,7 @@ namespace RemoteDataGateway
     [Guid("C8A2D59A-ED30-4A48-B6F3-EBCB52EE3599")]
     public interface IRemoteDataClient
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string servidor, string puerto);
         int ProgramLogin(Object p_data_in, out Object p_data_out, out string p_txtError);
 
         int Generic(Object pDataIN, out Object pDataOUT);
@@ -117,12 +117,12 @@ namespace RemoteDataGateway
         IKNmRaumcWCF com = null;
         Object g_data_in, g_data_out;
         string g_Txterror;
-        string g_valueA;
-        string g_valueB;
+        string g_servidor;
+        string g_puerto;
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_puerto);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new COMException(g_Txterror);
 
@@ -617,14 +617,14 @@ namespace RemoteDataGateway
 
         #region Otras Funciones de Soporte
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string servidor, string puerto)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_servidor = servidor;
+            g_puerto = puerto;
             if (com != null)
                 ((IClientChannel)com).Abort();
 
-            ServiceWrapper<IKNmRaumcWCF> wcfwithDiscovery = new ServiceWrapper<IKNmRaumcWCF>(valueA, valueB);
+            ServiceWrapper<IKNmRaumcWCF> wcfwithDiscovery = new ServiceWrapper<IKNmRaumcWCF>(servidor, puerto);
 
             com = wcfwithDiscovery.Channel;
 
