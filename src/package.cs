@@ -178,7 +178,7 @@ namespace RemoteDataGateway
 
             object[] oparams;
 
-            if ((Params is object[]) && (!(Params is DBNull)))
+            if (Params is object[])
             {
                 oparams = (object[])Params;
             }
