@@ -369,9 +369,8 @@ namespace RemoteDataGateway
             try
             {
                 g_data_in = p_data_in; 
-                object[] pDataIN  = (object[])p_data_in;
                 object[] pDataOUT;
-                var result = com.ProgramLogin(pDataIN, out pDataOUT, out p_txtError);
+                var result = com.ProgramLogin((object[])p_data_in, out pDataOUT, out p_txtError);
                 p_data_out = pDataOUT;
                 return result;
             }
@@ -499,9 +498,8 @@ namespace RemoteDataGateway
         
             try
             {
-                object[] data = (object[])pArrPrograma;
                 object[] result;
-                com.BuscarPathProgramaArreglo(data, pStParams, pStTipUsua, pStCodUsua, out result);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out result);
                 pDataOUT = result;
             }
             catch (FaultException fe)
@@ -527,9 +525,7 @@ namespace RemoteDataGateway
            
             try
             {
-                object[] data = (object[])pDataIN;
-                var result = com.GenerarRMT(data);
-                return result;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException fe)
             {
@@ -554,8 +550,7 @@ namespace RemoteDataGateway
         {
             try
             {
-                object[] data = (object[])pDataIN;
-                com.AsignaEmpresa(data);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException fe)
             {
@@ -580,9 +575,8 @@ namespace RemoteDataGateway
         {
             try
             {
-                object[] data = (object[])pDataIN;
                 object[] pDataOUTin;
-                var result = com.EjecutarSQL(data, out pDataOUTin, out pStError);
+                var result = com.EjecutarSQL((object[])pDataIN, out pDataOUTin, out pStError);
                 pDataOUT = pDataOUTin;
                 return result;
             }
@@ -593,18 +587,16 @@ namespace RemoteDataGateway
             catch (CommunicationException)
             {
                 InicializaServer();
-                object[] data = (object[])pDataIN;
                 object[] pDataOUTin;
-                var result = com.EjecutarSQL(data, out pDataOUTin, out pStError);
+                var result = com.EjecutarSQL((object[])pDataIN, out pDataOUTin, out pStError);
                 pDataOUT = pDataOUTin;
                 return result;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                object[] data = (object[])pDataIN;
                 object[] pDataOUTin;
-                var result = com.EjecutarSQL(data, out pDataOUTin, out pStError);
+                var result = com.EjecutarSQL((object[])pDataIN, out pDataOUTin, out pStError);
                 pDataOUT = pDataOUTin;
                 return result;
             }
@@ -624,9 +616,7 @@ namespace RemoteDataGateway
             if (com != null)
                 ((IClientChannel)com).Abort();
 
-            ServiceWrapper<IKNmRaumcWCF> wcfwithDiscovery = new ServiceWrapper<IKNmRaumcWCF>(servidor, puerto);
-
-            com = wcfwithDiscovery.Channel;
+            com = new ServiceWrapper<IKNmRaumcWCF>(servidor, puerto).Channel;
 
         }
 
